@@ -1,0 +1,17 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+
+public class ResetTextWhenSceneLoaded : MonoBehaviour
+{
+    private void Start()
+    {
+        ListenerManager.onSceneLoaded.AddListener(OnSceneLoaded);
+    }
+
+    void OnSceneLoaded()
+    {
+        // Requires a TextMeshProUGUI on this object; the label is emptied on every scene load.
+        GetComponent<TextMeshProUGUI>().SetText(string.Empty);
+    }
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace TalroDor.Boing
+{
+    public class PoolManagerElementDiamondParticle : MonoBehaviour
+    {
+        #region Variables
+
+        public ParticleSystem particle;
+
+        #endregion
+
+        private void Awake()
+        {
+            ListenerManager.onAnimFadeInEnd.AddListener(onAnimFadeInEnd);
+        }
+
+        private void onAnimFadeInEnd()
+        {
+            gameObject.SetActive(false);
+            // Clearing drops particles already emitted, so the pooled element shows no leftovers
+            // when reused.
+            particle.Clear();
+        }
+    }
+}
