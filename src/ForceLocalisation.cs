@@ -2,9 +2,7 @@ using System.Text;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Facebook.Unity;
 
 public class ForceLocalisation : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.IO;
 using System.Linq;
-using TalroDor.Boing.Events;
 using UnityEngine.SceneManagement;
 
 public class SceneBundleManager

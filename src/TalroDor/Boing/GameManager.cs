@@ -7,7 +7,6 @@ using HedgehogTeam.EasyTouch;
 using MoreMountains.NiceVibrations;
 using UnityEngine.SceneManagement;
 using System.Collections;
-using UnityEngine.EventSystems;
 using TalroDor.Shop;
 using TalroDor.Continue;
 using TalroDor.Menu;

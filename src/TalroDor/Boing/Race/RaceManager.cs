@@ -3,9 +3,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using TalroDor.Boing.Challenges;
-using TalroDor.Boing.Level;
-using TalroDor.Boing.Section_Manager;
-using TalroDor.Boing.Timer_Experimental;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;

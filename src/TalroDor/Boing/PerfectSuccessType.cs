@@ -1,0 +1,8 @@
+namespace TalroDor.Boing
+{
+    public enum PerfectSuccessType
+    {
+        SUCCESS,
+        SCALE
+    }
+}

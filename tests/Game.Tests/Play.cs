@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Linq;
+using DG.Tweening;
+using HedgehogTeam.EasyTouch;
+using TalroDor.Boing;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Plays the game as the host does: boots it from the loader, runs frames, taps, swipes and clicks.
+/// </summary>
+static class Play
+{
+    public const float Frame = 1f / 60;
+
+    public static GameManager Game => UnityEngine.Object.FindObjectOfType<GameManager>();
+
+    /// <summary>
+    /// A fresh start of the app on a phone of its own (its saved data in prefs), up to the start screen.
+    /// </summary>
+    public static string Boot(string prefs = null)
+    {
+        Engine.Reset();
+        DOTween.KillAll();
+        VoodooSauce.Reset();
+        GlobalVariable.isRaceMode = false;
+        UnityEngine.Random.InitState(7);
+        Application.persistentDataPath = prefs ?? Path.Combine(Path.GetTempPath(), "boing-tests", Guid.NewGuid().ToString());
+        Scenes.Start();
+        Wait(3);
+        return Application.persistentDataPath;
+    }
+
+    public static void Wait(float seconds, bool steer = false)
+    {
+        for (float t = 0; t < seconds; t += Frame)
+        {
+            if (steer) Steer();
+            Engine.Step(Frame);
+        }
+    }
+
+    public static void Tap()
+    {
+        EasyTouch.Touch(new Vector2(Screen.width / 2f, Screen.height / 2f));
+        Engine.Step(Frame);
+    }
+
+    public static void Swipe(float pixels)
+    {
+        var position = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        EasyTouch.SwipeStart(position);
+        for (int i = 0; i < 10; i++)
+        {
+            Engine.Step(Frame);
+            position.x += pixels / 10;
+            EasyTouch.Swipe(position);
+        }
+    }
+
+    public static void Click(string name)
+    {
+        UnityEngine.Object.FindObjectsOfType<Button>().Single(b => b.name == name).onClick.Invoke();
+        Engine.Step(Frame);
+    }
+
+    public static bool HasButton(string name) => UnityEngine.Object.FindObjectsOfType<Button>().Any(b => b.name == name);
+
+    public static string Label(string name) => UnityEngine.Object.FindObjectsOfType<TMP_Text>().FirstOrDefault(l => l.name == name)?.text;
+
+    public static Platform[] Platforms => PoolManager.instance.platforms.Where(p => p.gameObject.activeInHierarchy).ToArray();
+
+    /// <summary>
+    /// A tester's steering: over the platform the ball flies to, away from its spike.
+    /// </summary>
+    static void Steer()
+    {
+        var game = Game;
+        if (game == null || !game.gameIsStarted || game.isGameOver) return;
+        var ball = game.playerParent.position;
+        var next = Platforms.Where(p => p.lastSpawnPlatform != p && p.transform.position.z > ball.z - .01f).OrderBy(p => p.transform.position.z).FirstOrDefault();
+        if (next == null) return;
+        float x = next.transform.position.x;
+        if (next.spike.gameObject.activeSelf) x -= Math.Sign(next.spike.transform.localPosition.x) * 1f;
+        game.playerParent.position = new Vector3(x, ball.y, ball.z);
+    }
+}
