@@ -1,5 +1,6 @@
-// Stand-in for the publisher's ad, analytics and purchase SDK (VoodooSauce). Ads complete at once;
-// purchases answer unpaid and stay pending: only a test's own call (CompletePurchase) completes one.
+// Stand-in for the publisher's ad, analytics and purchase SDK (VoodooSauce). Ads complete at once, and a
+// premium player gets no interstitial; purchases answer unpaid and stay pending: only a test's own call
+// (CompletePurchase) completes one.
 using System;
 using System.Collections.Generic;
 
@@ -20,7 +21,7 @@ public static class VoodooSauce
     }
 
     public static void HideBanner() => bannerShown = false;
-    public static bool IsInterstitialAvailable() => true;
+    public static bool IsInterstitialAvailable() => !premium;
 
     public static void ShowInterstitial(Action onInterstitialClosed)
     {
@@ -44,6 +45,7 @@ public static class VoodooSauce
     public static void Reset()
     {
         premium = bannerShown = false;
+        interstitialsShown = 0;
         playerCohort = null;
         pendingPurchase = null;
     }

@@ -23,7 +23,7 @@ static class Play
     /// <summary>
     /// A fresh start of the app on a phone of its own (its saved data in prefs), up to the start screen.
     /// </summary>
-    public static string Boot(string prefs = null)
+    public static string Boot(string prefs = null, Action setup = null)
     {
         Engine.Reset();
         DOTween.KillAll();
@@ -32,6 +32,8 @@ static class Play
         UnityEngine.Random.InitState(7);
         Application.persistentDataPath = prefs ?? Path.Combine(Path.GetTempPath(), "boing-tests", Guid.NewGuid().ToString());
         Scenes.Start();
+        Until(() => Debug.instance != null);
+        setup?.Invoke();
         Wait(3);
         return Application.persistentDataPath;
     }
@@ -42,6 +44,15 @@ static class Play
         {
             if (steer) Steer();
             Engine.Step(Frame);
+        }
+    }
+
+    public static void Until(Func<bool> done, float seconds = 60, bool steer = false)
+    {
+        for (float t = 0; !done(); t += Frame)
+        {
+            Assert.True(t < seconds, "timed out");
+            Wait(Frame, steer);
         }
     }
 
@@ -71,7 +82,7 @@ static class Play
 
     public static bool HasButton(string name) => UnityEngine.Object.FindObjectsOfType<Button>().Any(b => b.name == name);
 
-    public static string Label(string name) => UnityEngine.Object.FindObjectsOfType<TMP_Text>().FirstOrDefault(l => l.name == name)?.text;
+    public static string Label(string name) => UnityEngine.Object.FindObjectsOfType<TMP_Text>().FirstOrDefault(l => l.name == name)?.text.Trim();
 
     public static Platform[] Platforms => PoolManager.instance.platforms.Where(p => p.gameObject.activeInHierarchy).ToArray();
 
