@@ -29,10 +29,10 @@ static class Play
         DOTween.KillAll();
         VoodooSauce.Reset();
         GlobalVariable.isRaceMode = false;
-        UnityEngine.Random.InitState(7);
         Application.persistentDataPath = prefs ?? Path.Combine(Path.GetTempPath(), "boing-tests", Guid.NewGuid().ToString());
         Scenes.Start();
         Until(() => Debug.instance != null);
+        UnityEngine.Random.InitState(7);
         setup?.Invoke();
         Wait(3);
         return Application.persistentDataPath;
@@ -74,6 +74,13 @@ static class Play
         }
     }
 
+    public static void FallOff()
+    {
+        Swipe(-400);
+        Until(() => Time.timeScale == 0);
+        Wait(.5f);
+    }
+
     public static void Click(string name)
     {
         UnityEngine.Object.FindObjectsOfType<Button>().Single(b => b.name == name).onClick.Invoke();
@@ -87,14 +94,14 @@ static class Play
     public static Platform[] Platforms => PoolManager.instance.platforms.Where(p => p.gameObject.activeInHierarchy).ToArray();
 
     /// <summary>
-    /// A tester's steering: over the platform the ball flies to, away from its spike.
+    /// A tester's steering: over the platform the ball flies to once it is half way there, away from its spike.
     /// </summary>
     static void Steer()
     {
         var game = Game;
         if (game == null || !game.gameIsStarted || game.isGameOver) return;
         var ball = game.playerParent.position;
-        var next = Platforms.Where(p => p.lastSpawnPlatform != p && p.transform.position.z > ball.z - .01f).OrderBy(p => p.transform.position.z).FirstOrDefault();
+        var next = Platforms.Where(p => p.lastSpawnPlatform != p && p.transform.position.z > ball.z - 2.5f).OrderBy(p => p.transform.position.z).FirstOrDefault();
         if (next == null) return;
         float x = next.transform.position.x;
         if (next.spike.gameObject.activeSelf) x -= Math.Sign(next.spike.transform.localPosition.x) * 1f;

@@ -12,13 +12,6 @@ public class RunTests
 {
     static float BallX => Play.Game.playerParent.position.x;
 
-    static void FallOff()
-    {
-        Play.Swipe(-400);
-        Play.Until(() => Time.timeScale == 0);
-        Play.Wait(.5f);
-    }
-
     [Fact]
     public void ATapStartsARunThatGoesOnWhileTheBallLandsOnThePlatforms()
     {
@@ -119,7 +112,7 @@ public class RunTests
         Play.Boot();
         Play.Tap();
         Play.Wait(1);
-        FallOff();
+        Play.FallOff();
         Assert.True(Play.HasButton("ContinueVideo"));
 
         Play.Click("ContinueVideo");
@@ -142,7 +135,7 @@ public class RunTests
         var prefs = Play.Boot();
         Play.Tap();
         Play.Until(() => Play.Label("Diamonds") == "1", steer: true);
-        FallOff();
+        Play.FallOff();
         int score = int.Parse(Play.Label("Score")), plays = PlayerPrefs.GetInt("rateus_playcount");
 
         Play.Click("NoThanks");
@@ -165,13 +158,13 @@ public class RunTests
         Play.Boot();
         Play.Tap();
         Play.Wait(1);
-        FallOff();
+        Play.FallOff();
         Play.Click("ContinueVideo");
         Play.Wait(2.5f);
         Play.Tap();
         Play.Wait(1, steer: true);
 
-        FallOff();
+        Play.FallOff();
         Assert.False(Play.HasButton("ContinueVideo"));
         Play.Wait(3);
         Assert.Equal("TAP TO PLAY", Play.Label("TapToPlay"));
@@ -203,7 +196,7 @@ public class RunTests
         Play.Boot();
         Play.Tap();
         Play.Until(() => GlobalVariable.isFeverMode, steer: true);
-        FallOff();
+        Play.FallOff();
 
         Assert.False(Play.HasButton("ContinueVideo"));
         Assert.False(GlobalVariable.isFeverMode);
