@@ -6,6 +6,8 @@ using HedgehogTeam.EasyTouch;
 using TalroDor.Boing;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -21,7 +23,8 @@ static class Play
     public static GameManager Game => UnityEngine.Object.FindObjectOfType<GameManager>();
 
     /// <summary>
-    /// A fresh start of the app on a phone of its own (its saved data in prefs), up to the start screen.
+    /// A fresh start of the app on a phone of its own (its saved data in prefs), up to the start screen;
+    /// setup runs once the game scene's objects are awake, before they start.
     /// </summary>
     public static string Boot(string prefs = null, Action setup = null)
     {
@@ -30,11 +33,28 @@ static class Play
         VoodooSauce.Reset();
         GlobalVariable.isRaceMode = false;
         Application.persistentDataPath = prefs ?? Path.Combine(Path.GetTempPath(), "boing-tests", Guid.NewGuid().ToString());
+        UnityAction<Scene, LoadSceneMode> loaded = null;
+        loaded = (scene, mode) =>
+        {
+            if (scene.name != "Boing") return;
+            SceneManager.sceneLoaded -= loaded;
+            UnityEngine.Random.InitState(7);
+            setup?.Invoke();
+        };
+        SceneManager.sceneLoaded += loaded;
         Scenes.Start();
-        Until(() => Debug.instance != null);
-        UnityEngine.Random.InitState(7);
-        setup?.Invoke();
         Wait(3);
+        return Application.persistentDataPath;
+    }
+
+    /// <summary>
+    /// A phone whose saved data holds these values.
+    /// </summary>
+    public static string Saved(params (string key, int value)[] values)
+    {
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "boing-tests", Guid.NewGuid().ToString());
+        foreach (var (key, value) in values) PlayerPrefs.SetInt(key, value);
+        PlayerPrefs.Save();
         return Application.persistentDataPath;
     }
 
