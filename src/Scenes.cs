@@ -136,6 +136,7 @@ public static class Scenes
         challenge.progressText = Label("ChallengeProgress", challenge.canvasGroup.transform, "");
         challenge.progressText.gameObject.AddComponent<ResetTextWhenSceneLoaded>();
         challenge.list = Inactive(Make("ChallengeList", canvas, typeof(RectTransform), typeof(Mask), typeof(ActivateMask)));
+        challenge.list.GetComponent<Mask>().enabled = false;
         Button("CloseChallenges", challenge.list.transform, challenge.Close);
         challenge.levelButton = Inactive(Make("ChallengeLevel", canvas, typeof(RectTransform))).AddComponent<Button>();
         Label("Label", challenge.levelButton.transform, "");
