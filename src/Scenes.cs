@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using BeautifyEffect;
 using TalroDor.Boing;
@@ -61,18 +62,21 @@ public static class Scenes
         camera.feverEffects = new MonoBehaviour[] { camera.gameObject.AddComponent<Beautify>() };
 
         var pool = Make("PoolManager", null).AddComponent<PoolManager>();
-        pool.diamondParticle = PooledEffect<PoolManagerElementDiamondParticle>("DiamondParticle", pool.transform).particle;
+        var diamond = Effect<PoolManagerElementDiamondParticle>("DiamondParticle", pool.transform);
+        pool.diamondParticle = diamond.particle = diamond.GetComponent<ParticleSystem>();
         var scoreText = Inactive(Make("ScoreText", pool.transform, typeof(TextMeshPro))).AddComponent<PoolManagerElementTextMeshProScore>();
         scoreText.textMeshPro = pool.scoreText = scoreText.GetComponent<TextMeshPro>();
         for (int i = 0; i < 2; i++)
         {
-            pool.explosionParticles.Add(PooledEffect<PoolManagerElementExplosionParticle>("ExplosionParticle", pool.transform).particle);
-            pool.explosionConfettis.Add(PooledEffect<PoolManagerElementExplosionConfetti>("ExplosionConfetti", pool.transform).particle);
+            var explosion = Effect<PoolManagerElementExplosionParticle>("ExplosionParticle", pool.transform);
+            pool.explosionParticles.Add(explosion.particle = explosion.GetComponent<ParticleSystem>());
+            var confetti = Effect<PoolManagerElementExplosionConfetti>("ExplosionConfetti", pool.transform);
+            pool.explosionConfettis.Add(confetti.particle = confetti.GetComponent<ParticleSystem>());
         }
 
         var upgrade = Make("UpgradeManager", null).AddComponent<UpgradeManager>();
         upgrade.PREFAB_DECOR = Make("Decor", upgrade.transform);
-        upgrade.UPGRADABLES = new System.Collections.Generic.List<GameObject>
+        upgrade.UPGRADABLES = new List<GameObject>
         {
             Decor("Tree", upgrade.transform, new Vector3(-8, 0, 30)),
             Decor("House", upgrade.transform, new Vector3(8, 0, 50)),
@@ -103,7 +107,7 @@ public static class Scenes
         menu.curtain = Make("Curtain", canvas, typeof(RectTransform), typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 
         var hud = Inactive(Make("HUD", canvas, typeof(RectTransform))).transform;
-        canvas.gameObject.AddComponent<Activator>().list = new System.Collections.Generic.List<GameObject> { hud.gameObject };
+        canvas.gameObject.AddComponent<Activator>().list = new List<GameObject> { hud.gameObject };
         menu.pointText = Label("Score", hud, "0");
         menu.diamondText = Label("Diamonds", hud, "0");
         menu.challengeType = Label("ChallengeType", hud, "");
@@ -225,11 +229,9 @@ public static class Scenes
         return decor;
     }
 
-    static T PooledEffect<T>(string name, Transform parent) where T : Component
+    static T Effect<T>(string name, Transform parent) where T : Component
     {
-        var effect = Inactive(Make(name, parent, typeof(ParticleSystem))).AddComponent<T>();
-        typeof(T).GetField("particle").SetValue(effect, effect.GetComponent<ParticleSystem>());
-        return effect;
+        return Inactive(Make(name, parent, typeof(ParticleSystem))).AddComponent<T>();
     }
 
     static GameObject Make(string name, Transform parent, params Type[] components)

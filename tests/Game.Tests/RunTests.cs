@@ -204,4 +204,21 @@ public class RunTests
         Play.Tap();
         Assert.Equal(1, Time.timeScale);
     }
+
+    [Fact]
+    public void WithTheGameOverMenuTheRestartButtonReloads()
+    {
+        Play.Boot(setup: () => Debug.instance.FORCE_ACTIVATE_GAME_OVER_MENU = true);
+        Play.Tap();
+        Play.Wait(1);
+        Play.FallOff();
+        Play.Click("NoThanks");
+        Play.Wait(3);
+
+        Assert.True(Play.HasButton("Restart"));
+        Play.Click("Restart");
+        Play.Wait(3);
+        Assert.Equal("TAP TO PLAY", Play.Label("TapToPlay"));
+        Assert.False(Play.HasButton("Restart"));
+    }
 }
