@@ -79,8 +79,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public float mass = 1;
-        public void AddForce(Vector3 force) => velocity += force / mass * Time.fixedDeltaTime;
+        public void AddForce(Vector3 force) => velocity += force * Time.fixedDeltaTime;
     }
 
     public class AudioSource : Behaviour

@@ -15,7 +15,6 @@ namespace UnityEngine
         internal string path;
         public float progress;
         public bool allowSceneActivation = true;
-        public bool isDone;
     }
 }
 
@@ -70,7 +69,6 @@ namespace UnityEngine.SceneManagement
             foreach (var g in Engine.objects.Skip(first).ToList()) Engine.Activate(g);
             active = new Scene { name = Path.GetFileNameWithoutExtension(load.path), path = load.path };
             load.progress = 1;
-            load.isDone = true;
             sceneLoaded?.Invoke(active, LoadSceneMode.Single);
         }
 
