@@ -1,3 +1,4 @@
+using System.Collections;
 using TalroDor.Boing;
 using TalroDor.Boing.Challenges;
 using UnityEngine;
@@ -6,7 +7,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The game's events, made once and shared by every scene; the instance lives across scene loads and
-/// raises onSceneLoaded when a scene has loaded.
+/// raises onSceneLoaded one frame after a scene has loaded, once its objects have started.
 /// </summary>
 public class ListenerManager : MonoBehaviour
 {
@@ -64,6 +65,12 @@ public class ListenerManager : MonoBehaviour
 
     void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
+        StartCoroutine(InvokeOnSceneLoaded());
+    }
+
+    IEnumerator InvokeOnSceneLoaded()
+    {
+        yield return null;
         onSceneLoaded.Invoke();
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using TalroDor.Boing;
 using TalroDor.Boing.Challenges;
 using TalroDor.Boing.Race;
@@ -37,6 +38,15 @@ public class ChallengeTests
         Pick("Challenge4");
         Assert.Equal(24f, Camera.main.transform.eulerAngles.x, 1);
         Assert.Equal(1.5f, Time.timeScale);
+    }
+
+    [Fact]
+    public void APickedChallengeShowsAPerfectTargetAmongItsFirstPlatforms()
+    {
+        Play.Boot();
+        Pick("Challenge3");
+
+        Assert.Contains(Play.Platforms.OrderBy(p => p.transform.position.z).Take(10), p => p.spritePerfect.gameObject.activeSelf);
     }
 
     [Fact]

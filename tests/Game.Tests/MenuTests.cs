@@ -40,6 +40,15 @@ public class MenuTests
     }
 
     [Fact]
+    public void ABoughtPieceStandsInTheWorldOnTheStartScreen()
+    {
+        Play.Boot(Play.Saved(("UpgradeManager_level", 1)));
+
+        Assert.Equal("Tree", UpgradeManager.instance.PREFAB_DECOR.transform.Cast<Transform>().Single(t => t.gameObject.activeInHierarchy).name);
+        Assert.Equal(70, Camera.main.fieldOfView);
+    }
+
+    [Fact]
     public void TheUpgradeIsSoldOutOnceEveryPieceIsBought()
     {
         Play.Boot(Play.Saved(("DIAMOND", 600), ("UpgradeManager_level", 2)));

@@ -55,7 +55,7 @@ public class RaceTests
     [Fact]
     public void ReachingTheFlagFirstWinsTheRace()
     {
-        StartRace();
+        StartRace(holdBots: false);
         Play.Until(() => Play.Label("NumRace") == "YOU WIN", steer: true);
         int diamonds = Play.Game.diamond;
         Play.Wait(6);

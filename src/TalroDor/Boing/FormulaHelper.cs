@@ -15,6 +15,10 @@ namespace TalroDor.Boing
 
         public static int numberOfPlay;
         public int spawnPlatformCount;
+        /// <summary>
+        /// The bounce the race boost stands in for while it runs, else 0.
+        /// </summary>
+        public float speedBeforeBoost;
 
         private GameManager gameManager;
         private Tween speedTween;
@@ -53,6 +57,7 @@ namespace TalroDor.Boing
         public void DOTweenBounceSpeed()
         {
             speedTween?.Kill();
+            speedBeforeBoost = 0;
             speedTween = DOTween.To(() => GlobalVariable.currentSpeedBounceInSeconds, x => GlobalVariable.currentSpeedBounceInSeconds = x, fastestRunSpeedBounceInSeconds, 60f).SetEase(Ease.Linear);
         }
 
@@ -68,7 +73,7 @@ namespace TalroDor.Boing
         public void DOTweenBounceSpeed_RaceMode()
         {
             speedTween?.Kill();
-            float speed = GlobalVariable.currentSpeedBounceInSeconds;
+            float speed = speedBeforeBoost = GlobalVariable.currentSpeedBounceInSeconds;
             GlobalVariable.currentSpeedBounceInSeconds = GlobalVariable.maxSpeedBounceInSeconds;
             speedTween = DOVirtual.DelayedCall(2f, delegate
             {

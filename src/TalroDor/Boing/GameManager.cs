@@ -770,6 +770,10 @@ namespace TalroDor.Boing
             positionY = 0f;
             listPlatform = new Queue<Platform>();
             GlobalVariable.platformCount = 0;
+            lastNumberPlatformSpritePerfect = -1;
+            diamondCount = 0;
+            scaleParticleCount = 0;
+            spikeCount = -1;
 
 
             formulaHelper.spawnPlatformCount = 0;

@@ -3,9 +3,9 @@ using UnityEngine;
 namespace TalroDor.Boing.Race
 {
     /// <summary>
-    /// A racer hopping along the road beside the player, a tenth slower than the player's bounce; a bot
-    /// that can speed up runs a tenth faster while it is behind the player. The first racer at the flag
-    /// wins.
+    /// A racer hopping along the road beside the player, a tenth slower than the player's bounce without
+    /// the race boost, which is the player's alone; a bot that can speed up runs a tenth faster while it
+    /// is behind the player. The first racer at the flag wins.
     /// </summary>
     public class Bot : MonoBehaviour
     {
@@ -36,8 +36,9 @@ namespace TalroDor.Boing.Race
 
             bool behind = transform.position.z < gameManager.playerParent.position.z;
             float pace = canSpeedUp && behind ? 1.1f : .9f;
+            float speed = gameManager.formulaHelper.speedBeforeBoost > 0 ? gameManager.formulaHelper.speedBeforeBoost : GlobalVariable.currentSpeedBounceInSeconds;
             Vector3 position = transform.position;
-            position.z = Mathf.Min(position.z + pace * 5f / (2f * GlobalVariable.currentSpeedBounceInSeconds) * Time.deltaTime, GlobalVariable.distZEnd);
+            position.z = Mathf.Min(position.z + pace * 5f / (2f * speed) * Time.deltaTime, GlobalVariable.distZEnd);
             float hop = position.z / 5f % 1f;
             position.y = hopHeight * 4f * hop * (1f - hop);
             transform.position = position;
