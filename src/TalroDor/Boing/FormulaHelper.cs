@@ -73,11 +73,11 @@ namespace TalroDor.Boing
         public void DOTweenBounceSpeed_RaceMode()
         {
             speedTween?.Kill();
-            float speed = speedBeforeBoost = GlobalVariable.currentSpeedBounceInSeconds;
+            speedBeforeBoost = GlobalVariable.currentSpeedBounceInSeconds;
             GlobalVariable.currentSpeedBounceInSeconds = GlobalVariable.maxSpeedBounceInSeconds;
             speedTween = DOVirtual.DelayedCall(2f, delegate
             {
-                GlobalVariable.currentSpeedBounceInSeconds = speed;
+                GlobalVariable.currentSpeedBounceInSeconds = speedBeforeBoost;
                 DOTweenBounceSpeed();
             }, false);
         }
