@@ -122,7 +122,7 @@ public static class AAUtils
   public static bool isOldDevice()
   {
 
-    if (getSDKInt() > 23)
+    if (getSDKInt() >= 23)
     {
       return false;
     }

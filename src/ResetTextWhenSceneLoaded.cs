@@ -9,6 +9,11 @@ public class ResetTextWhenSceneLoaded : MonoBehaviour
         ListenerManager.onSceneLoaded.AddListener(OnSceneLoaded);
     }
 
+    private void OnDestroy()
+    {
+        ListenerManager.onSceneLoaded.RemoveListener(OnSceneLoaded);
+    }
+
     void OnSceneLoaded()
     {
         // Requires a TextMeshProUGUI on this object; the label is emptied on every scene load.

@@ -155,7 +155,7 @@ public class MenuTests
         Play.Boot(setup: VoodooSauce.EnablePremium);
         Assert.False(VoodooSauce.bannerShown);
 
-        AndroidJavaClass.statics["android.os.Build$VERSION.SDK_INT"] = 23;
+        AndroidJavaClass.statics["android.os.Build$VERSION.SDK_INT"] = 22;
         Play.Boot();
         AndroidJavaClass.statics["android.os.Build$VERSION.SDK_INT"] = 30;
         Assert.False(VoodooSauce.bannerShown);

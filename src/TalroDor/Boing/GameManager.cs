@@ -288,14 +288,14 @@ namespace TalroDor.Boing
         private void BlockTouchStore()
         {
             EasyTouch.On_TouchStart -= EasyTouch_On_Touch_Start;
-            EasyTouch.On_SwipeStart -= EasyTouch_On_Swipe;
+            EasyTouch.On_Swipe -= EasyTouch_On_Swipe;
             EasyTouch.On_SwipeStart -= EasyTouch_On_SwipeStart;
         }
 
         public void UnsuscribeEasyTouch()
         {
             EasyTouch.On_TouchStart -= EasyTouch_On_Touch_Start;
-            EasyTouch.On_SwipeStart -= EasyTouch_On_Swipe;
+            EasyTouch.On_Swipe -= EasyTouch_On_Swipe;
             EasyTouch.On_SwipeStart -= EasyTouch_On_SwipeStart;
             EasyTouch.On_TouchStart -= WaitForTouchForRestart;
         }
@@ -1478,7 +1478,7 @@ namespace TalroDor.Boing
             // At most the next 10 queued platforms are bent into a line. It runs from the player's
             // position to the platform at index pFlagIndex.
             int pFlagIndex = Mathf.Min(10, listPlatform.Count - 1);
-            if (GlobalVariable.isRaceMode && pFlagIndex > _listPlatformRestart.Length)
+            if (GlobalVariable.isRaceMode && pFlagIndex >= _listPlatformRestart.Length - 1)
             {
                 _platformRestart = PoolManager.instance.platforms.Find(pl=> { return pl.gameObject.activeInHierarchy && pl.flag.activeInHierarchy; });
 
@@ -1487,8 +1487,7 @@ namespace TalroDor.Boing
             }
             else
             {
-                if (!GlobalVariable.isRaceMode)
-                    _platformRestart = _listPlatformRestart[pFlagIndex];
+                _platformRestart = _listPlatformRestart[pFlagIndex];
             }
             float fIndex = pFlagIndex;
             for (int i = 0; i < pFlagIndex; i++)
@@ -1634,9 +1633,10 @@ namespace TalroDor.Boing
                     platform = parent.GetComponent<Platform>();
                 }
             }
-            // The player is snapped onto the platform found under it, within 256 units, before the
-            // celebration hop.
-            playerSphere.transform.position = platform.transform.position;
+            // The player is snapped onto the platform found under it, within 256 units, if any,
+            // before the celebration hop.
+            if (platform != null)
+                playerSphere.transform.position = platform.transform.position;
 
             if (!GlobalVariable.isRaceMode && Debug.instance.FORCE_LEVELS)
             {
@@ -1702,7 +1702,8 @@ namespace TalroDor.Boing
                     platform = parent.GetComponent<Platform>();
                 }
             }
-            playerSphere.transform.position = platform.transform.position;
+            if (platform != null)
+                playerSphere.transform.position = platform.transform.position;
 
             AnimPlayerSuccess(null, delegate
             {

@@ -18,9 +18,11 @@ namespace TalroDor.Boing
         private GameObject      spritePerfectEffect;
 
         private float max = 1.4f;
+        private Vector3 authoredPosition;
         
         void Awake()
         {
+            authoredPosition = transform.localPosition;
             // Subscribed in Awake and dropped in OnDestroy, so the icon switches even while the
             // object is inactive.
             ListenerManager.onRaceModeClicked.AddListener(OnClickedRaceMode);
@@ -131,6 +133,7 @@ namespace TalroDor.Boing
         {
             // Only after 50 platforms, and then with about a 20 % chance, is the target moved off
             // its authored position.
+            transform.localPosition = authoredPosition;
             if (GlobalVariable.platformCount > 50 && Util.GetRandomNumber(0f,100f) < 20f)
             {
                 Vector3 pos = transform.localPosition;

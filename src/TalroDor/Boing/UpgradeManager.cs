@@ -78,9 +78,11 @@ namespace TalroDor.Boing
 
         public void ResetPositions()
         {
-            foreach (var upgg in UPGRADABLES)
+            foreach (var upgg in UPGRADABLES_SPAWNED)
             {
-                upgg.transform.localPosition = Vector3.up * yDecal;
+                Vector3 pos = upgg.transform.localPosition;
+                pos.y = yDecal;
+                upgg.transform.localPosition = pos;
             }
         }
 
@@ -118,7 +120,7 @@ namespace TalroDor.Boing
             isUpgrading = true;
 
             GameManager gm = FindObjectOfType<GameManager>();
-            if (gm == null) return;
+            if (gm == null) { isUpgrading = false; return; }
             gm.diamond -= price;
             Util.SetDiamond(gm.diamond);
             CanvasMenuManager.instance.diamondText.SetText(gm.diamond.ToString());

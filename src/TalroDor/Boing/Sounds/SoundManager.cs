@@ -8,8 +8,8 @@ namespace TalroDor.Boing.Sounds
     public class SoundManager : MonoBehaviour
     {
         /// <summary>
-        /// Last instance to run Awake wins; a second SoundManager in a later scene replaces the
-        /// reference without destroying the first.
+        /// The first instance to run Awake stays; a second SoundManager in a later scene destroys
+        /// itself.
         /// </summary>
         public static SoundManager instance;
 
@@ -52,6 +52,7 @@ namespace TalroDor.Boing.Sounds
 
         void Awake()
         {
+            if (instance != null && instance != this) { Destroy(gameObject); return; }
             instance = this;
             DontDestroyOnLoad(this.gameObject);
         }
@@ -167,9 +168,7 @@ namespace TalroDor.Boing.Sounds
             {
                 ListenerManager.onPlayerBounce.RemoveListener(OnPlayerBounce);
                 perfectScale.Play();
-                // If sound is switched off within these 0.1 s, this still re-adds the bounce
-                // listener.
-                DOVirtual.DelayedCall(0.1f, () => { ListenerManager.onPlayerBounce.AddListener(OnPlayerBounce); });
+                DOVirtual.DelayedCall(0.1f, () => { ListenerManager.onPlayerBounce.RemoveListener(OnPlayerBounce); if (isActivate) ListenerManager.onPlayerBounce.AddListener(OnPlayerBounce); });
             }
         }
 
@@ -179,7 +178,7 @@ namespace TalroDor.Boing.Sounds
             {
                 ListenerManager.onPlayerBounce.RemoveListener(OnPlayerBounce);
                 perfectSprite.Play();
-                DOVirtual.DelayedCall(0.1f, () => { ListenerManager.onPlayerBounce.AddListener(OnPlayerBounce); });
+                DOVirtual.DelayedCall(0.1f, () => { ListenerManager.onPlayerBounce.RemoveListener(OnPlayerBounce); if (isActivate) ListenerManager.onPlayerBounce.AddListener(OnPlayerBounce); });
             }
         }
     }
