@@ -73,7 +73,6 @@ public static class AAUtils
 
   public static void SetQualityScreen()
   {
-    Resolution[] _reso = Screen.resolutions;
     Resolution _currentReso = Screen.currentResolution;
 
     int _op = int.Parse(SystemInfo.operatingSystem.Substring(SystemInfo.operatingSystem.IndexOf("-") + 1, 3));
@@ -88,7 +87,7 @@ public static class AAUtils
     else
     {
       //les téléphones anciens
-      Screen.SetResolution((int)(_currentReso.width), (int)(_currentReso.height), true, 40);
+      Screen.SetResolution(_currentReso.width, _currentReso.height, true, 40);
     }
 
 

@@ -9,7 +9,7 @@ public class AnimateGiftPanelImage : MonoBehaviour
     transform.localScale = Vector2.one;
     // An endless yoyo to 1.2x every 0.3 s that ignores Time.timeScale, so it also pulses while the
     // game is paused.
-    transform.DOScale((Vector2.one * 1.2f), 0.3f).SetLoops(-1, LoopType.Yoyo).SetUpdate(true);
+    transform.DOScale(Vector2.one * 1.2f, 0.3f).SetLoops(-1, LoopType.Yoyo).SetUpdate(true);
   }
 
   private void OnDisable()

@@ -60,8 +60,6 @@ namespace UnityEngine
         public static int width = 1080, height = 1920;
         public static float dpi = 420;
         public static Resolution currentResolution = new Resolution { width = 1080, height = 1920 };
-        public static Resolution[] resolutions => new[] { currentResolution };
-
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
         {
             Screen.width = width;

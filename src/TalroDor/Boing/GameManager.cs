@@ -131,7 +131,7 @@ namespace TalroDor.Boing
             {
                 formulaHelper = FindObjectOfType<FormulaHelper>();
             }
-            Vector3 nePos = UpgradeManager.instance.PREFAB_DECOR.transform.position;
+            Vector3 decorPosition = UpgradeManager.instance.PREFAB_DECOR.transform.position;
 
             float speed = 0.05f / GlobalVariable.ratioSpeed;
             if (!gameIsStarted)
@@ -146,12 +146,9 @@ namespace TalroDor.Boing
             // Lerp t is clamped to 1, so before the game starts the huge speed makes the decor
             // snap to the player. During play it follows slowly, at 0.05 / ratioSpeed per second.
             // Y follows ten times faster than x.
-            float newPositionX = Mathf.Lerp(nePos.x, playerParent.position.x, Time.deltaTime * speed);
-            float newPositionY = Mathf.Lerp(nePos.y, positionY, Time.deltaTime * 10f * speed);
-
-            nePos.x = newPositionX;
-            nePos.y = newPositionY;
-            UpgradeManager.instance.PREFAB_DECOR.transform.position = nePos;
+            decorPosition.x = Mathf.Lerp(decorPosition.x, playerParent.position.x, Time.deltaTime * speed);
+            decorPosition.y = Mathf.Lerp(decorPosition.y, positionY, Time.deltaTime * 10f * speed);
+            UpgradeManager.instance.PREFAB_DECOR.transform.position = decorPosition;
         }
 
         private void Subscribe()
@@ -922,7 +919,7 @@ namespace TalroDor.Boing
 
             if (Debug.instance.FORCE_ACTIVATE_TOUCHV3)
             {
-                playerParent.position = (currentTarget);
+                playerParent.position = currentTarget;
             }
             else
             {
@@ -1580,9 +1577,7 @@ namespace TalroDor.Boing
 
             Time.timeScale = 0;
 
-            Platform _platformRestart = null;
-
-            _platformRestart = PoolManager.instance.platforms.Find(pl => { return pl.gameObject.activeInHierarchy && pl.flag.activeInHierarchy; });
+            Platform _platformRestart = PoolManager.instance.platforms.Find(pl => { return pl.gameObject.activeInHierarchy && pl.flag.activeInHierarchy; });
 
 
             // The camera frames the flag platform from 6.4 above and 13.22 behind, over 1 s in
@@ -1746,8 +1741,7 @@ namespace TalroDor.Boing
                 // The delay step is 20 / count * 0.15 s, so the whole burst spans about 3 s
                 // whatever the count. With 20 diamonds they appear every 0.15 s, from 0 to 2.85 s.
                 // The calls ignore time scale because the game is frozen at this point.
-                float diamondSpawnTime = 1f * 20f;
-                diamondSpawnTime = diamondSpawnTime / count;
+                float diamondSpawnTime = 20f / count;
                 for (int i = 0; i < count; i++)
                 {
                     DOVirtual.DelayedCall(i * .15f * diamondSpawnTime, delegate
@@ -1814,7 +1808,7 @@ namespace TalroDor.Boing
 
             try
             {
-                VoodooSauce.OnGameFinished((float)point);
+                VoodooSauce.OnGameFinished(point);
                 EventManager.OnGameOver(point, alreadyShowContinuePopup);
             }catch(Exception e)
             {

@@ -178,7 +178,7 @@ namespace TalroDor.Boing
 
             // SetUpdate(true) ignores Time.timeScale, so the 0.8 s rotation from -24° to 24° also
             // runs while the game is paused.
-            transform.DORotate((Vector3.right * rotationCameraDefault), cameraInitROtationDuration).SetUpdate(true).OnStart(delegate
+            transform.DORotate(Vector3.right * rotationCameraDefault, cameraInitROtationDuration).SetUpdate(true).OnStart(delegate
             {
 
             }).OnUpdate(delegate
@@ -194,7 +194,7 @@ namespace TalroDor.Boing
 
         void DOAnimGameOver()
         {
-            transform.DORotate((-Vector3.right * rotationCameraDefault), 2.0f).SetEase(Ease.Linear).OnStart(delegate
+            transform.DORotate(-Vector3.right * rotationCameraDefault, 2.0f).SetEase(Ease.Linear).OnStart(delegate
             {
 
             });

@@ -33,15 +33,13 @@ namespace TalroDor.Boing
             {
                 // Read back from PlayerPrefs on every get, so a missing key reads as level 0.
                 m_level = PlayerPrefs.GetInt("UpgradeManager_level");
-                int number = Mathf.Min(m_level, UPGRADABLES.Count());
-                return number;
+                return Mathf.Min(m_level, UPGRADABLES.Count());
             }
             set
             {
                 m_level = value;
                 // Clamped before saving, so the stored level never exceeds the number of pieces.
-                int number = Mathf.Min(m_level, UPGRADABLES.Count());
-                PlayerPrefs.SetInt("UpgradeManager_level", number);
+                PlayerPrefs.SetInt("UpgradeManager_level", Mathf.Min(m_level, UPGRADABLES.Count()));
             }
         }
 
@@ -53,7 +51,7 @@ namespace TalroDor.Boing
                 // Linear cost: with 100, 100 and 1 at level 3, the price is 100 + 3 * 100 = 400,
                 // truncated to int.
                 for (int i = 0; i < level; i++)
-                    first += ((price_update * price_mutl));
+                    first += price_update * price_mutl;
                 m_price = (int)first;
                 return m_price;
             }
@@ -78,11 +76,11 @@ namespace TalroDor.Boing
 
         public void ResetPositions()
         {
-            foreach (var upgg in UPGRADABLES_SPAWNED)
+            foreach (var spawned in UPGRADABLES_SPAWNED)
             {
-                Vector3 pos = upgg.transform.localPosition;
+                Vector3 pos = spawned.transform.localPosition;
                 pos.y = yDecal;
-                upgg.transform.localPosition = pos;
+                spawned.transform.localPosition = pos;
             }
         }
 
@@ -98,7 +96,7 @@ namespace TalroDor.Boing
                     continue;
                 // add new
                 GameObject original = UPGRADABLES[i];
-                GameObject upgrade = Instantiate(original) as GameObject;
+                GameObject upgrade = Instantiate(original);
                 upgrade.name = UPGRADABLES[i].name;
                 upgrade.SetActive(true);
                 UPGRADABLES_SPAWNED.Add(upgrade);
@@ -187,6 +185,6 @@ namespace TalroDor.Boing
             return false;
         }
 
-        public bool sold_out => level >= UPGRADABLES.Count() ? true : false;
+        public bool sold_out => level >= UPGRADABLES.Count();
     }
 }

@@ -29,8 +29,7 @@ namespace TalroDor.Boing.Sounds
         {
             get
             {
-                var a = PlayerPrefs.GetInt("ButtonFX", 1);
-                return a == 1;
+                return PlayerPrefs.GetInt("ButtonFX", 1) == 1;
             }
             set
             {
@@ -91,7 +90,6 @@ namespace TalroDor.Boing.Sounds
             click.volume = 0f;
             diamond.volume = 0f;
             gameOver.volume = 0f;
-            gameOver.volume = -0f;
             perfectScale.volume = 0f;
             knotWheelOfFortune.volume = 0f;
             // Muting also unsubscribes, so sounds stay silent even if a volume is changed
@@ -164,7 +162,7 @@ namespace TalroDor.Boing.Sounds
         {
             // Silences the ordinary bounce for 0.1 s so a perfect landing plays only its own
             // sound; the bounce is re-added by a delayed call.
-            if ((success))
+            if (success)
             {
                 ListenerManager.onPlayerBounce.RemoveListener(OnPlayerBounce);
                 perfectScale.Play();
