@@ -9,7 +9,7 @@ public class SceneBundleManager
     private static AssetBundle  sceneBundle;
     static string[]             scenePaths;
 
-    private static string _steamingAssetPath
+    private static string _streamingAssetPath
     {
         get
         {
@@ -25,7 +25,7 @@ public class SceneBundleManager
         // it is still loaded.
         if (assetBundle == null)
         {
-            assetBundle = AssetBundle.LoadFromFile(Path.Combine(_steamingAssetPath, "AssetBundle.assetBundle"));
+            assetBundle = AssetBundle.LoadFromFile(Path.Combine(_streamingAssetPath, "AssetBundle.assetBundle"));
         }
     }
 
@@ -33,7 +33,7 @@ public class SceneBundleManager
     {
         if (sceneBundle == null)
         {
-            sceneBundle = AssetBundle.LoadFromFile(Path.Combine(_steamingAssetPath, "SceneBundle.assetBundle"));
+            sceneBundle = AssetBundle.LoadFromFile(Path.Combine(_streamingAssetPath, "SceneBundle.assetBundle"));
         }
         // Requires a loaded sceneBundle; if the file failed to load this dereferences null. Runs
         // on every call, refreshing scenePaths.
@@ -71,7 +71,7 @@ public class SceneBundleManager
 
     private static bool IsLastTheme(string theme)
     {
-        string path = Path.Combine(_steamingAssetPath, theme+".assetBundle");
+        string path = Path.Combine(_streamingAssetPath, theme+".assetBundle");
         // A theme counts as last when no bundle file named after it exists, e.g.
         // "Forest.assetBundle" missing.
         return !File.Exists(path);

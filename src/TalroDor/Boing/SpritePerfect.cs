@@ -33,7 +33,7 @@ namespace TalroDor.Boing
             ListenerManager.onRaceModeClicked.RemoveListener(OnClickedRaceMode);
         }
 
-        private void OnClickedRaceMode(bool _bool)
+        private void OnClickedRaceMode(bool isRaceMode)
         {
             spriteCircle.SetActive(!GlobalVariable.isRaceMode);
             spriteArrow.SetActive(GlobalVariable.isRaceMode);
