@@ -166,7 +166,7 @@ namespace TalroDor.Boing.Sounds
             {
                 ListenerManager.onPlayerBounce.RemoveListener(OnPlayerBounce);
                 perfectScale.Play();
-                DOVirtual.DelayedCall(0.1f, () => { ListenerManager.onPlayerBounce.RemoveListener(OnPlayerBounce); if (isActivate) ListenerManager.onPlayerBounce.AddListener(OnPlayerBounce); });
+                DOVirtual.DelayedCall(0.1f, ReAddBounceListener);
             }
         }
 
@@ -176,8 +176,14 @@ namespace TalroDor.Boing.Sounds
             {
                 ListenerManager.onPlayerBounce.RemoveListener(OnPlayerBounce);
                 perfectSprite.Play();
-                DOVirtual.DelayedCall(0.1f, () => { ListenerManager.onPlayerBounce.RemoveListener(OnPlayerBounce); if (isActivate) ListenerManager.onPlayerBounce.AddListener(OnPlayerBounce); });
+                DOVirtual.DelayedCall(0.1f, ReAddBounceListener);
             }
+        }
+
+        private void ReAddBounceListener()
+        {
+            ListenerManager.onPlayerBounce.RemoveListener(OnPlayerBounce);
+            if (isActivate) ListenerManager.onPlayerBounce.AddListener(OnPlayerBounce);
         }
     }
 }
